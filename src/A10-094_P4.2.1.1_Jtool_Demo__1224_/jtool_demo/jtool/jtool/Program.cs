@@ -1804,7 +1804,7 @@ namespace jtool
                         res |= Program.EERead(devhandle, slave_addr, reg_type, reg_addr, params_EEREAD_F.read_len, buf);
                         if (res == 0)
                         {
-                            FileStream file = File.Open(path + @"\eeread.bin", FileMode.Create);
+                            FileStream file = File.Open(Path.Combine(path, "eeread.bin"), FileMode.Create);
 
                             BinaryWriter writer = new BinaryWriter(file);
                             writer.Write(buf);
