@@ -235,7 +235,7 @@ static int set(void *h, int type, int which, long val, long max)
     if (!ready(h, type) || val > max)
         return 1;
     st.set[type][which] = val;
-    return done(0);
+    return save();
 }
 
 static int sethard(void *h, int type, const char *version)
@@ -243,7 +243,7 @@ static int sethard(void *h, int type, const char *version)
     if (!ready(h, type) || !version || !*version)
         return 1;
     snprintf(st.hard[type], sizeof st.hard[type], "%s", version);
-    return done(0);
+    return save();
 }
 
 static int reboot(void *h, int type)
@@ -253,7 +253,7 @@ static int reboot(void *h, int type)
     if (type == IO)
         memset(st.ch, 0, sizeof st.ch);
     st.set[type][BOOT] = 0;
-    return done(0);
+    return save();
 }
 
 const char *DevicesScan(int type, int *cnt)
@@ -302,7 +302,7 @@ int IOSetIn_m(void *h, unsigned mask, unsigned pullups, unsigned pulldowns)
         st.ch[n][PULLUP] = pullups >> n & 1;
         st.ch[n][PULLDOWN] = pulldowns >> n & 1;
     }
-    return done(0);
+    return save();
 }
 
 int IOSetIn(void *h, unsigned n, unsigned pullup, unsigned pulldown)
@@ -319,7 +319,7 @@ int IOSetOut_m(void *h, unsigned mask, unsigned pps)
         setmode(n, OUT);
         st.ch[n][PP] = pps >> n & 1;
     }
-    return done(0);
+    return save();
 }
 
 int IOSetOut(void *h, unsigned n, unsigned pp)
@@ -338,7 +338,7 @@ int IOSetOutWithVal_m(void *h, unsigned mask, unsigned pps, unsigned vals)
         st.ch[n][LEVEL] = vals >> n & 1;
         st.ch[n][PULSEFREQ] = st.ch[n][PULSECNT] = 0;
     }
-    return done(0);
+    return save();
 }
 
 int IOSetOutWithVal(void *h, unsigned n, unsigned pp, unsigned val)
@@ -379,7 +379,7 @@ static int pulse(void *h, unsigned mask, const unsigned *cnts, const unsigned *f
         st.ch[n][PULSEFREQ] = freqs[n];
         st.ch[n][PULSECNT] = cnts ? (long)cnts[n] : -1;
     }
-    return done(0);
+    return save();
 }
 
 int IOPulseOn_m(void *h, unsigned mask, const unsigned *freqs)
@@ -413,7 +413,7 @@ int IOPulseOff_m(void *h, unsigned mask)
         return 1;
     EACH(mask)
         st.ch[n][PULSEFREQ] = st.ch[n][PULSECNT] = 0;
-    return done(0);
+    return save();
 }
 
 int IOPulseOff(void *h, unsigned n)
@@ -432,7 +432,7 @@ int PWMSetOut_m(void *h, unsigned mask)
         return 1;
     EACH(mask)
         setmode(n, PWM);
-    return done(0);
+    return save();
 }
 
 int PWMSetOut(void *h, unsigned n)
@@ -446,7 +446,7 @@ static int pwmon(void *h, unsigned mask, int on)
         return 1;
     EACH(mask)
         st.ch[n][PWMON] = on;
-    return done(0);
+    return save();
 }
 
 int PWMSetOn_m(void *h, unsigned mask)
@@ -475,7 +475,7 @@ int PWMSetDuty_m(void *h, unsigned mask, const unsigned short *dutys)
         return 1;
     EACH(mask)
         st.ch[n][DUTY] = dutys[n];
-    return done(0);
+    return save();
 }
 
 int PWMSetDuty(void *h, unsigned n, unsigned short duty)
@@ -491,7 +491,7 @@ int CapSetIn(void *h, unsigned n)
         return 1;
     setmode(1, CAP);
     st.ch[1][CAPSTART] = now();
-    return done(0);
+    return save();
 }
 
 int CapClearCnt(void *h, unsigned n)
@@ -499,7 +499,7 @@ int CapClearCnt(void *h, unsigned n)
     if (refused(h, bit(n) & 2, CAP))
         return 1;
     st.ch[1][CAPSTART] = now();
-    return done(0);
+    return save();
 }
 
 int CapGetVal(void *h, unsigned n, unsigned *freq, unsigned short *duty, unsigned *pulsecnt)
@@ -521,7 +521,7 @@ int ADCSetIn_m(void *h, unsigned mask, unsigned isdiffs)
         setmode(n, ADC);
         st.ch[n][DIFF] = isdiffs >> n & 1;
     }
-    return done(0);
+    return save();
 }
 
 int ADCSetIn(void *h, unsigned n, unsigned isdiff)
@@ -636,7 +636,7 @@ int EEWrite(void *h, unsigned char base_slave_addr, int reg_type, unsigned short
         if (transfer(h, base_slave_addr, reg_type, reg_addr + off, part, data + off, 1))
             return 1;
     }
-    return done(0);
+    return save();
 }
 
 int EERead(void *h, unsigned char base_slave_addr, int reg_type, unsigned reg_addr, unsigned len, unsigned char *buf)
