@@ -50,12 +50,16 @@ namespace jtool.Tests
         }
 
         [Fact]
-        public void Eeread_reads_back_what_eewrite_wrote_across_a_page()
+        public void Eeread_reads_back_what_eewrite_wrote_across_a_page_and_with_b_across_a_block()
         {
             using var jtool = new Jtool();
+            File.AppendAllText(jtool.State, "i2c.slaves=A0 A8\n");
             Assert.Equal(0, jtool.Run("eewrite", "-p", "8", "A0", "0006", "11", "22", "33", "44", "55").Exit);
             Assert.Equal((0, "FF 11 22 33 44 55 FF\n", ""), jtool.Run("eeread", "A0", "0005", "7"));
             Assert.Equal("33 44\n", jtool.Run("i2cread", "A0", "0008", "2").Out);
+            Assert.Equal(0, jtool.Run("eewrite", "-b", "-p", "8", "A0", "FFFE", "66", "77", "88").Exit);
+            Assert.Equal("88 FF\n", jtool.Run("eeread", "A8", "0000", "2").Out);
+            Assert.Equal("66 77 88\n", jtool.Run("eeread", "-b", "A0", "FFFE", "3").Out);
         }
 
         [Fact]
@@ -75,6 +79,11 @@ namespace jtool.Tests
             File.WriteAllBytes(file, data);
             Assert.Equal((0, "", ""), jtool.Run("eewritef", "-p", "8", "A0", "0010", file));
             Assert.Equal((0, "", ""), jtool.Run("eereadf", "A0", "0010", "10", folder));
+            Assert.Equal(data, File.ReadAllBytes(Path.Combine(folder, "eeread.bin")));
+            File.AppendAllText(jtool.State, "i2c.slaves=A0 A8\n");
+            Assert.Equal((0, "", ""), jtool.Run("eewritef", "-b", "-p", "8", "A0", "FFFC", file));
+            Assert.Equal("FE FF 55 AA 12 34\n", jtool.Run("eeread", "A8", "0000", "6").Out);
+            Assert.Equal((0, "", ""), jtool.Run("eereadf", "-b", "A0", "FFFC", "10", folder));
             Assert.Equal(data, File.ReadAllBytes(Path.Combine(folder, "eeread.bin")));
             Assert.Equal((1, "文件路径错误，文件未找到 [Fail]\n", ""), jtool.Run("eewritef", "-p", "8", "A0", "0010", file + ".none"));
             Assert.Equal((1, "文件夹路径错误，文件夹未找到 [Fail]\n", ""), jtool.Run("eereadf", "A0", "0010", "10", file + ".none"));

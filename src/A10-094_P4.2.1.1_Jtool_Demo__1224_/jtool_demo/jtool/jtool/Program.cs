@@ -273,6 +273,29 @@ namespace jtool
             }
 
         }
+        // Block在高位（24AA(LC/FC)1025）：Block位是8位从机地址的0x08，跨64K的部分写到下一Block
+        static int EEWriteBlock(IntPtr DevHandle, byte slave_addr, int reg_type, ushort page_size, uint reg_addr, byte[] data, bool blockhigh)
+        {
+            uint len = blockhigh ? Math.Min((uint)data.Length, 0x10000 - reg_addr) : (uint)data.Length;
+            int res = Program.EEWrite(DevHandle, slave_addr, reg_type, page_size, reg_addr, len, data);
+            if (len < data.Length)
+            {
+                res |= Program.EEWrite(DevHandle, (byte)(slave_addr | 0x08), reg_type, page_size, 0, (uint)data.Length - len, data[(int)len..]);
+            }
+            return res;
+        }
+        static int EEReadBlock(IntPtr DevHandle, byte slave_addr, int reg_type, uint reg_addr, byte[] buf, bool blockhigh)
+        {
+            uint len = blockhigh ? Math.Min((uint)buf.Length, 0x10000 - reg_addr) : (uint)buf.Length;
+            int res = Program.EERead(DevHandle, slave_addr, reg_type, reg_addr, len, buf);
+            if (len < buf.Length)
+            {
+                byte[] rest = new byte[buf.Length - len];
+                res |= Program.EERead(DevHandle, (byte)(slave_addr | 0x08), reg_type, 0, (uint)rest.Length, rest);
+                rest.CopyTo(buf, len);
+            }
+            return res;
+        }
         static Type[] LoadVerbs()
         {
             return Assembly.GetExecutingAssembly().GetTypes()
@@ -1630,7 +1653,7 @@ namespace jtool
                         {
                             slave_addr <<= 1;
                         }
-                        res |= Program.EEWrite(devhandle, slave_addr, reg_type,(ushort)params_EEWRITE.page_size, reg_addr, (uint)data_w.Count, data_w.ToArray());
+                        res |= Program.EEWriteBlock(devhandle, slave_addr, reg_type,(ushort)params_EEWRITE.page_size, reg_addr, data_w.ToArray(), params_EEWRITE.blockhigh);
                         if (res != 0)
                         {
                             Console.Write("执行失败");
@@ -1678,7 +1701,7 @@ namespace jtool
                             slave_addr <<= 1;
                         }
                         byte[] buf = new byte[params_EEREAD.read_len];
-                        res |= Program.EERead(devhandle, slave_addr, reg_type, reg_addr, params_EEREAD.read_len, buf);
+                        res |= Program.EEReadBlock(devhandle, slave_addr, reg_type, reg_addr, buf, params_EEREAD.blockhigh);
                         if (res == 0)
                         {
                             Console.WriteLine(BitConverter.ToString(buf).Replace("-", " "));
@@ -1745,7 +1768,7 @@ namespace jtool
                         {
                             slave_addr <<= 1;
                         }
-                        res |= Program.EEWrite(devhandle, slave_addr, reg_type, (ushort)params_EEWRITE_F.page_size, reg_addr, (uint)datawrite.Length, datawrite);
+                        res |= Program.EEWriteBlock(devhandle, slave_addr, reg_type, (ushort)params_EEWRITE_F.page_size, reg_addr, datawrite, params_EEWRITE_F.blockhigh);
                         if (res != 0)
                         {
                             Console.Write("执行失败");
@@ -1801,7 +1824,7 @@ namespace jtool
                             slave_addr <<= 1;
                         }
                         byte[] buf = new byte[params_EEREAD_F.read_len];
-                        res |= Program.EERead(devhandle, slave_addr, reg_type, reg_addr, params_EEREAD_F.read_len, buf);
+                        res |= Program.EEReadBlock(devhandle, slave_addr, reg_type, reg_addr, buf, params_EEREAD_F.blockhigh);
                         if (res == 0)
                         {
                             FileStream file = File.Open(Path.Combine(path, "eeread.bin"), FileMode.Create);
