@@ -273,7 +273,7 @@ namespace jtool
             }
 
         }
-        // Block在高位（24AA(LC/FC)1025）：Block位是8位从机地址的0x08，跨64K的部分写到下一Block
+        // Block在高位（24AA(LC/FC)1025）：Block位是8位从机地址的0x08，跨64K的部分读写下一Block
         static int EEWriteBlock(IntPtr DevHandle, byte slave_addr, int reg_type, ushort page_size, uint reg_addr, byte[] data, bool blockhigh)
         {
             uint len = blockhigh ? Math.Min((uint)data.Length, 0x10000 - reg_addr) : (uint)data.Length;
