@@ -1184,13 +1184,13 @@ namespace jtool
                         int res = 0;
                         uint freq;
                         ushort duty;
-                        uint pluscnt;
-                        res |= Program.CapGetVal(devhandle, params_CAPGET.iomask, out freq, out duty, out pluscnt);
+                        uint pulsecnt;
+                        res |= Program.CapGetVal(devhandle, params_CAPGET.iomask, out freq, out duty, out pulsecnt);
                         if(res==0)
                         {
                             Console.WriteLine("freq: " + freq);
                             Console.WriteLine("duty: " + duty);
-                            Console.WriteLine("pulsecnt: " + pluscnt);
+                            Console.WriteLine("pulsecnt: " + pulsecnt);
                         }
                         if (res != 0)
                         {
