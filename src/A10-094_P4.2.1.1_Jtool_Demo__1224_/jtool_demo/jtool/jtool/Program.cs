@@ -545,7 +545,7 @@ namespace jtool
             public string slave_addr { get; set; }
             [Value(1, HelpText = "寄存器地址(无需寄存器地址请填写none).")]
             public string reg_addr { get; set; }
-            [Value(2, HelpText = "需要写入的数据(数组).", Min = 1, Max = 1024)]
+            [Value(2, HelpText = "需要写入的数据(数组).", Min = 1, Max = MAX_I2C_LEN_WR)]
             public IEnumerable<string> data { get; set; }
         }
         [Verb("i2cread", HelpText = "I2C读数据.")]
